@@ -192,7 +192,7 @@ public class AdsController : MonoBehaviour
     #region _OnEvents
     internal void _OnInterstitialLoadFailed()
     {
-        BeginScenceController.isViewedAds = true;
+        SpashController.isViewedAds = true;
     }
 
     /// <summary>
@@ -216,7 +216,7 @@ public class AdsController : MonoBehaviour
 
     internal void _OnInterstitialClosed()
     {
-        BeginScenceController.isViewedAds = true;
+        SpashController.isViewedAds = true;
         // The static events are raised without a null check, so at least one listener must be
         // subscribed before an ad opens or closes.
         OnInterstitialClosed();
@@ -224,7 +224,7 @@ public class AdsController : MonoBehaviour
 
     internal void _OnInterstitialOpenning()
     {
-        BeginScenceController.isViewedAds = true;
+        SpashController.isViewedAds = true;
         OnInterstitialOpening();
     }
 

@@ -1,4 +1,3 @@
-using Facebook.Unity;
 using System;
 using UnityEngine.UI;
 using UnityEngine;
@@ -134,7 +133,7 @@ public class IAPController : MonoBehaviour, IStoreListener
             PlayerPrefs.SetString("RemoveAds", "true");
 
             StartUIController.instance.removeAdsBtn.interactable = false;
-            BaseService._instance.isHaveAds = bool.Parse(PlayerPrefsController.GetStringData("IS_HAVE_ADS", "false"));
+            BaseService._instance.isHaveAds = bool.Parse(SPlayerPrefs.GetString("IS_HAVE_ADS", "false"));
             BaseService._instance.ShowAds(true);
             StartUIController.instance.removeAdsMenu.interactable = false;
             StartUIController.instance.completePurchasePanel.gameObject.SetActive(true);
@@ -152,7 +151,7 @@ public class IAPController : MonoBehaviour, IStoreListener
             StartUIController.instance.premiumBtn.interactable = false;
             StartUIController.instance.removeAdsBtn.interactable = false;
             StartUIController.instance.removeAdsMenu.interactable = false;
-            BaseService._instance.isHaveAds = bool.Parse(PlayerPrefsController.GetStringData("IS_HAVE_ADS", "false"));
+            BaseService._instance.isHaveAds = bool.Parse(SPlayerPrefs.GetString("IS_HAVE_ADS", "false"));
             StartUIController.instance.completePurchasePanel.gameObject.SetActive(true);
             StartUIController.instance.starterPackContainer.gameObject.SetActive(false);
             BaseService.LogEvent("BuyPremiumPack");
@@ -209,7 +208,7 @@ public class IAPController : MonoBehaviour, IStoreListener
             StartUIController.instance.premiumBtn.interactable = false;
             StartUIController.instance.removeAdsBtn.interactable = false;
             StartUIController.instance.removeAdsMenu.interactable = false;
-            BaseService._instance.isHaveAds = bool.Parse(PlayerPrefsController.GetStringData("IS_HAVE_ADS", "false"));
+            BaseService._instance.isHaveAds = bool.Parse(SPlayerPrefs.GetString("IS_HAVE_ADS", "false"));
             StartUIController.instance.completePurchasePanel.gameObject.SetActive(true);
             StartUIController.instance.starterPackContainer.gameObject.SetActive(false);
             BaseService.LogEvent("BuyAllKnivesAndPremium");

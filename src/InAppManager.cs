@@ -357,6 +357,23 @@ public class InAppManager : MonoBehaviour,IStoreListener
 
     private void BuildConfiguration()
     {
+        var builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+
+        for (int i = 0; i < dm.allCoinsAmmount.Count; i++)
+        {
+            builder.AddProduct(kCoinsIAPProductIDPrefix + i.ToString(), ProductType.Consumable);
+        }
+
+        // PurchaseOffer looks up the offer with OfferLvl == index + 1
+        for (int i = 0; i < dm.SpecialOffer.Count; i++)
+        {
+            builder.AddProduct(kOfferIAPProductIDPrefix + i.ToString(), ProductType.Consumable);
+        }
+
+        builder.AddProduct(kAdsIAPProductIDPrefix, ProductType.Consumable);
+
+        _builder = builder;
+        UnityPurchasing.Initialize(this, _builder);
     }
 
     private void LogPurchase(Product p)

@@ -7,6 +7,7 @@ public class SpashController : MonoBehaviour
 {
 	AsyncOperation sceneLoader;
     public static SpashController _instance;
+    public static bool isViewedAds;
 
 
     void Awake()
@@ -20,6 +21,7 @@ public class SpashController : MonoBehaviour
 	void Start () 
 	{
 
+		StartCoroutine(ShowLogo());
 
 	}
 	

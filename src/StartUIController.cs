@@ -6,7 +6,6 @@ using DG.Tweening;
 using UnityEngine.UI;
 using ELBELIA.TimeManagerSingleton;
 using ELBELIA;
-using Stores;
 
 public class StartUIController : MonoBehaviour {
 

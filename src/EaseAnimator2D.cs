@@ -1,0 +1,7 @@
+public enum EaseAnimator2D
+{
+    Linear,
+    EaseIn,
+    EaseOut,
+    EaseInOut
+}

@@ -1,0 +1,9 @@
+namespace EasyButtons
+{
+    public enum ButtonMode
+    {
+        AlwaysEnabled,
+        EnabledInPlayMode,
+        DisabledInPlayMode
+    }
+}
