@@ -23,6 +23,16 @@ namespace UnityEngine.Advertisements
         static bool initialized;
         static bool ready;
 
+        static Advertisement()
+        {
+            // A reset drops pending callbacks, so the next launch must initialize again.
+            Engine.OnReset += () =>
+            {
+                initialized = false;
+                ready = false;
+            };
+        }
+
         public static void Initialize(string gameId, bool testMode = false)
         {
             if (initialized)

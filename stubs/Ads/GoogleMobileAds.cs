@@ -180,6 +180,15 @@ namespace GoogleMobileAds.Api
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
 
+        static RewardBasedVideoAd()
+        {
+            // A reset starts a fresh launch: no loaded video and no handlers from old scripts.
+            Engine.OnReset += () =>
+            {
+                instance = null;
+            };
+        }
+
         RewardBasedVideoAd()
         {
         }

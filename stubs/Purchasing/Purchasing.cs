@@ -187,6 +187,15 @@ namespace UnityEngine.Purchasing
         /// </summary>
         internal static readonly List<Product> pending = new List<Product>();
 
+        static UnityPurchasing()
+        {
+            // A reset starts a fresh launch with a new store; payForTests is left as the test set it.
+            Engine.OnReset += () =>
+            {
+                pending.Clear();
+            };
+        }
+
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             if (listener == null)
