@@ -346,7 +346,7 @@ public class StartUIController : MonoBehaviour {
 				randomPack = UnityEngine.Random.Range(0, 8);
 			}
 
-			if(PlayerPrefs.HasKey("Pack3") && randomPack % 4 == 2)
+			if(PlayerPrefs.HasKey("Bigpack") && randomPack % 4 == 2)
 			{
 				randomPack = UnityEngine.Random.Range(0, 8);
 			}
