@@ -253,12 +253,11 @@ namespace UnityEngine.Purchasing
                 product.transactionID = transactionID;
                 product.receipt = BuildReceipt(product.definition.id, transactionID);
                 Debug.Log("Store: paid " + product.definition.id + ", transaction " + transactionID);
-                if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending)
+                // Pending until confirmed; a confirm may come before ProcessPurchase returns.
+                UnityPurchasing.pending.Add(product);
+                if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Complete)
                 {
-                    if (!UnityPurchasing.pending.Contains(product))
-                    {
-                        UnityPurchasing.pending.Add(product);
-                    }
+                    UnityPurchasing.pending.Remove(product);
                 }
             });
         }
