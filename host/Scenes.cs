@@ -70,10 +70,10 @@ public static class Scenes
         var circleSprite = new GameObject("CircleSprite", typeof(SpriteRenderer), typeof(CircleController));
         circleSprite.transform.SetParent(circle.transform, false);
 
-        foreach (Type type in new[] { typeof(AudioController), typeof(AdsController), typeof(AdsAdmobScript), typeof(AdsFANScript),
+        foreach (Type type in new[] { typeof(AdsController), typeof(AdsAdmobScript), typeof(AdsFANScript),
             typeof(AdsUnityScript), typeof(BaseService), typeof(IAPController), typeof(ColorController), typeof(LevelGenerator),
             typeof(PowerUpController), typeof(GameUIController), typeof(WeaponsUIController), typeof(GameController),
-            typeof(StartUIController), typeof(UIAnimController), typeof(SettingController), typeof(NodeScaleOpenScript), typeof(iPhoneXFix) })
+            typeof(StartUIController), typeof(AudioController), typeof(UIAnimController), typeof(SettingController), typeof(NodeScaleOpenScript), typeof(iPhoneXFix) })
             new GameObject(type.Name, typeof(RectTransform), type);
         new GameObject("InAppManager", typeof(InAppVerifier), typeof(InAppManager));
         new GameObject("ScrollBtnScript", typeof(RectTransform), typeof(Button), typeof(ScrollBtnScript));

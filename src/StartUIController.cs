@@ -282,6 +282,7 @@ public class StartUIController : MonoBehaviour {
 		if(!PlayerPrefs.HasKey("TimeLoggin"))
 		{
 			PlayerPrefs.SetInt("TimeLoggin", 1);
+			timeLogin = 1;
 		}
 		
 		else
@@ -1350,6 +1351,8 @@ public class StartUIController : MonoBehaviour {
 	/// has grown back, and touches stay off until then.
 	/// </summary>
 	public void HideGame() {
+		// The menu comes back after curLvl is reset below, so the level reached is kept here.
+		int level = dm.curLvl;
 		screenState = ScreenState.Main;
 		gameCanvas.sortingOrder = 2;
 
@@ -1362,22 +1365,22 @@ public class StartUIController : MonoBehaviour {
 		circleBG.DOScale(10, 1f).OnComplete (() => {
 			if (dm.gameWin) {
 				dm.UpdateScores ();
-				DataManager.instance.LogEventWithParams(LogKeys.GameScore, dm.curLvl.ToString());
+				DataManager.instance.LogEventWithParams(LogKeys.GameScore, level.ToString());
 
 				// Reaching the second review level also marks the first as shown, so a player who
 				// skips past both gets only one prompt.
-				if (dm.curLvl >= dm.reviewLevel2 && !dm.reviewLevel2Showed) {
+				if (level >= dm.reviewLevel2 && !dm.reviewLevel2Showed) {
 					dm.reviewLevel1Showed = true;
 					dm.reviewLevel2Showed = true;
 					dm.MakeNativeReview ();
 				} else
-				if (dm.curLvl >= dm.reviewLevel1 && !dm.reviewLevel1Showed) {
+				if (level >= dm.reviewLevel1 && !dm.reviewLevel1Showed) {
 					dm.reviewLevel1Showed = true;
 					dm.MakeNativeReview ();
 				}
 
 			} else {
-				DataManager.instance.LogEventWithParams(LogKeys.GameOver, dm.curLvl.ToString());
+				DataManager.instance.LogEventWithParams(LogKeys.GameOver, level.ToString());
 			}
 			dm.TouchesEnabled = true;
 		});
