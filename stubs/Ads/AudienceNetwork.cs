@@ -12,115 +12,20 @@ namespace AudienceNetwork
         BANNER_HEIGHT_50,
     }
 
-    public class AdView : IDisposable
+    /// <summary>What both ad kinds share: registration, loading on a later frame, disposal.</summary>
+    public abstract class Ad : IDisposable
     {
         readonly string placementId;
         GameObject owner;
-        bool loaded;
+        protected bool loaded;
         bool disposed;
 
-        public Action AdViewDidLoad;
-        public Action<string> AdViewDidFailWithError;
-        public Action AdViewWillLogImpression;
-        public Action AdViewDidClick;
-
-        public AdView(string placementId, AdSize size)
+        protected Ad(string placementId)
         {
             this.placementId = placementId;
         }
 
-        internal bool IsVisible { get; private set; }
-
-        internal double PositionY { get; private set; }
-
-        public static implicit operator bool(AdView adView)
-        {
-            return !ReferenceEquals(adView, null) && !adView.disposed;
-        }
-
-        public void Register(GameObject gameObject)
-        {
-            owner = gameObject;
-        }
-
-        bool Live()
-        {
-            // An ad registered with a game object stops calling back once that object is destroyed.
-            return !disposed && (ReferenceEquals(owner, null) || owner);
-        }
-
-        public void LoadAd()
-        {
-            Engine.Later(0f, () =>
-            {
-                if (!Live())
-                {
-                    return;
-                }
-                if (string.IsNullOrEmpty(placementId))
-                {
-                    AdViewDidFailWithError?.Invoke("Invalid placement id");
-                    return;
-                }
-                loaded = true;
-                AdViewDidLoad?.Invoke();
-            });
-        }
-
-        /// <summary>
-        /// Shows a loaded banner with its top edge at y; returns false if nothing is loaded.
-        /// </summary>
-        public bool Show(double y)
-        {
-            if (disposed || !loaded)
-            {
-                return false;
-            }
-            bool wasVisible = IsVisible;
-            IsVisible = true;
-            PositionY = y;
-            if (!wasVisible)
-            {
-                Engine.Later(0f, () =>
-                {
-                    if (Live() && IsVisible)
-                    {
-                        AdViewWillLogImpression?.Invoke();
-                    }
-                });
-            }
-            return true;
-        }
-
-        public void Dispose()
-        {
-            disposed = true;
-            loaded = false;
-            IsVisible = false;
-            owner = null;
-        }
-    }
-
-    public class InterstitialAd : IDisposable
-    {
-        const float ShowDuration = 0.5f;
-
-        readonly string placementId;
-        GameObject owner;
-        bool loaded;
-        bool disposed;
-
-        public Action InterstitialAdDidLoad;
-        public Action<string> InterstitialAdDidFailWithError;
-        public Action InterstitialAdDidClick;
-        public Action interstitialAdDidClose;
-
-        public InterstitialAd(string placementId)
-        {
-            this.placementId = placementId;
-        }
-
-        public static implicit operator bool(InterstitialAd ad)
+        public static implicit operator bool(Ad ad)
         {
             return !ReferenceEquals(ad, null) && !ad.disposed;
         }
@@ -130,13 +35,13 @@ namespace AudienceNetwork
             owner = gameObject;
         }
 
-        bool Live()
+        /// <summary>An ad registered with a game object stops calling back once that object is destroyed.</summary>
+        protected bool Live()
         {
-            // An ad registered with a game object stops calling back once that object is destroyed.
             return !disposed && (ReferenceEquals(owner, null) || owner);
         }
 
-        public void LoadAd()
+        protected void Load(Action didLoad, Action<string> didFail)
         {
             Engine.Later(0f, () =>
             {
@@ -146,12 +51,76 @@ namespace AudienceNetwork
                 }
                 if (string.IsNullOrEmpty(placementId))
                 {
-                    InterstitialAdDidFailWithError?.Invoke("Invalid placement id");
+                    didFail?.Invoke("Invalid placement id");
                     return;
                 }
                 loaded = true;
-                InterstitialAdDidLoad?.Invoke();
+                didLoad?.Invoke();
             });
+        }
+
+        public virtual void Dispose()
+        {
+            disposed = true;
+            loaded = false;
+            owner = null;
+        }
+    }
+
+    public class AdView : Ad
+    {
+        public Action AdViewDidLoad;
+        public Action<string> AdViewDidFailWithError;
+        public Action AdViewWillLogImpression;
+        public Action AdViewDidClick;
+
+        public AdView(string placementId, AdSize size) : base(placementId)
+        {
+        }
+
+        internal bool IsVisible { get; private set; }
+
+        public void LoadAd()
+        {
+            Load(() => AdViewDidLoad?.Invoke(), error => AdViewDidFailWithError?.Invoke(error));
+        }
+
+        /// <summary>
+        /// Shows a loaded banner with its top edge at y; returns false if nothing is loaded.
+        /// </summary>
+        public bool Show(double y)
+        {
+            if (!Live() || !loaded)
+            {
+                return false;
+            }
+            IsVisible = true;
+            return true;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            IsVisible = false;
+        }
+    }
+
+    public class InterstitialAd : Ad
+    {
+        const float ShowDuration = 0.5f;
+
+        public Action InterstitialAdDidLoad;
+        public Action<string> InterstitialAdDidFailWithError;
+        public Action InterstitialAdDidClick;
+        public Action interstitialAdDidClose;
+
+        public InterstitialAd(string placementId) : base(placementId)
+        {
+        }
+
+        public void LoadAd()
+        {
+            Load(() => InterstitialAdDidLoad?.Invoke(), error => InterstitialAdDidFailWithError?.Invoke(error));
         }
 
         /// <summary>
@@ -160,7 +129,7 @@ namespace AudienceNetwork
         /// </summary>
         public bool Show()
         {
-            if (disposed || !loaded)
+            if (!Live() || !loaded)
             {
                 return false;
             }
@@ -173,13 +142,6 @@ namespace AudienceNetwork
                 }
             });
             return true;
-        }
-
-        public void Dispose()
-        {
-            disposed = true;
-            loaded = false;
-            owner = null;
         }
     }
 }
