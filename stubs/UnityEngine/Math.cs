@@ -20,11 +20,6 @@ namespace UnityEngine
             get { return new Vector2(0, 0); }
         }
 
-        public static Vector2 one
-        {
-            get { return new Vector2(1, 1); }
-        }
-
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
@@ -106,11 +101,6 @@ namespace UnityEngine
             get { return new Color(1, 1, 1, 1); }
         }
 
-        public static Color black
-        {
-            get { return new Color(0, 0, 0, 1); }
-        }
-
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
         public static bool operator !=(Color x, Color y) => !(x == y);
 
@@ -140,7 +130,6 @@ namespace UnityEngine
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Abs(float f) => Math.Abs(f);
         public static float Clamp01(float value) => value < 0 ? 0 : value > 1 ? 1 : value;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
@@ -191,11 +180,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup
         {
             get { return (float)Engine.now; }
-        }
-
-        public static int frameCount
-        {
-            get { return Engine.frame; }
         }
     }
 }

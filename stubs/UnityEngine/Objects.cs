@@ -190,20 +190,6 @@ namespace UnityEngine
             return null;
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T own = GetComponent<T>();
-            if (own != null)
-                return own;
-            foreach (Transform child in tr.children)
-            {
-                T found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null)
-                    return found;
-            }
-            return default(T);
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -254,11 +240,6 @@ namespace UnityEngine
         {
             return go.GetComponent(type);
         }
-
-        public T GetComponentInChildren<T>()
-        {
-            return go.GetComponentInChildren<T>();
-        }
     }
 
     public class Behaviour : Component
@@ -276,11 +257,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb)
                     Engine.Refresh(mb);
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledSelf && go.activeInHierarchy; }
         }
     }
 

@@ -27,7 +27,6 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(message?.ToString() ?? "Null", LogType.Log);
-        public static void LogWarning(object message) => Write(message?.ToString() ?? "Null", LogType.Warning);
         public static void LogError(object message) => Write(message?.ToString() ?? "Null", LogType.Error);
         public static void LogException(Exception exception) => Write(exception.ToString(), LogType.Exception);
 
@@ -49,11 +48,6 @@ namespace UnityEngine
         internal static void Report(string message, LogType type)
         {
             logMessageReceived?.Invoke(message, string.Empty, type);
-        }
-
-        public static void OpenURL(string url)
-        {
-            Debug.Log("OpenURL: " + url);
         }
 
         /// <summary>Sends OnApplicationQuit to the scripts, saves the prefs and ends the run.</summary>
@@ -221,13 +215,10 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        /// <summary>No device here: a vibration is only counted.</summary>
+        /// <summary>No device here to vibrate.</summary>
         public static void Vibrate()
         {
-            vibrations++;
         }
-
-        internal static int vibrations;
     }
 
     public class AndroidJavaClass

@@ -62,12 +62,6 @@ namespace UnityEngine
             set { localPos = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return Normalized(localEuler); }
-            set { localEuler = value; }
-        }
-
         public Vector3 localScale
         {
             get { return localScl; }
