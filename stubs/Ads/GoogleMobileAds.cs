@@ -45,80 +45,17 @@ namespace GoogleMobileAds.Api
         public double Amount { get; set; }
     }
 
-    public class BannerView
+    /// <summary>What the three ad kinds share: loading on a later frame and being destroyed.</summary>
+    public abstract class Ad
     {
-        readonly string adUnitId;
-        bool destroyed;
+        protected string adUnitId;
+        protected bool loaded;
+        protected bool destroyed;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-#pragma warning disable CS0067 // Raised only when the user taps the banner; nobody taps here.
-        public event EventHandler<EventArgs> OnAdOpening;
-#pragma warning restore CS0067
 
-        public BannerView(string adUnitId, AdSize size, AdPosition position)
-        {
-            this.adUnitId = adUnitId;
-        }
-
-        internal bool IsVisible { get; private set; }
-
-        public void LoadAd(AdRequest request)
-        {
-            Engine.Later(0f, () =>
-            {
-                if (destroyed)
-                {
-                    return;
-                }
-                if (string.IsNullOrEmpty(adUnitId))
-                {
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "Invalid ad unit id" });
-                    return;
-                }
-                OnAdLoaded?.Invoke(this, EventArgs.Empty);
-            });
-        }
-
-        public void Show()
-        {
-            if (!destroyed)
-            {
-                IsVisible = true;
-            }
-        }
-
-        public void Hide()
-        {
-            IsVisible = false;
-        }
-
-        public void Destroy()
-        {
-            destroyed = true;
-            IsVisible = false;
-        }
-    }
-
-    public class InterstitialAd
-    {
-        const float ShowDuration = 0.5f;
-
-        readonly string adUnitId;
-        bool loaded;
-        bool destroyed;
-
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
-        public event EventHandler<EventArgs> OnAdClosed;
-
-        public InterstitialAd(string adUnitId)
-        {
-            this.adUnitId = adUnitId;
-        }
-
-        public void LoadAd(AdRequest request)
+        protected void Load()
         {
             Engine.Later(0f, () =>
             {
@@ -134,6 +71,68 @@ namespace GoogleMobileAds.Api
                 loaded = true;
                 OnAdLoaded?.Invoke(this, EventArgs.Empty);
             });
+        }
+
+        public virtual void Destroy()
+        {
+            destroyed = true;
+            loaded = false;
+        }
+    }
+
+    public class BannerView : Ad
+    {
+#pragma warning disable CS0067 // Raised only when the user taps the banner; nobody taps here.
+        public event EventHandler<EventArgs> OnAdOpening;
+#pragma warning restore CS0067
+
+        public BannerView(string adUnitId, AdSize size, AdPosition position)
+        {
+            this.adUnitId = adUnitId;
+        }
+
+        internal bool IsVisible { get; private set; }
+
+        public void LoadAd(AdRequest request)
+        {
+            Load();
+        }
+
+        public void Show()
+        {
+            if (!destroyed)
+            {
+                IsVisible = true;
+            }
+        }
+
+        public void Hide()
+        {
+            IsVisible = false;
+        }
+
+        public override void Destroy()
+        {
+            base.Destroy();
+            IsVisible = false;
+        }
+    }
+
+    public class InterstitialAd : Ad
+    {
+        const float ShowDuration = 0.5f;
+
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<EventArgs> OnAdClosed;
+
+        public InterstitialAd(string adUnitId)
+        {
+            this.adUnitId = adUnitId;
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            Load();
         }
 
         public void Show()
@@ -159,25 +158,14 @@ namespace GoogleMobileAds.Api
                 });
             });
         }
-
-        public void Destroy()
-        {
-            destroyed = true;
-            loaded = false;
-        }
     }
 
-    public class RewardBasedVideoAd
+    public class RewardBasedVideoAd : Ad
     {
         const float ShowDuration = 0.5f;
 
         static RewardBasedVideoAd instance;
 
-        string adUnitId;
-        bool loaded;
-
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<Reward> OnAdRewarded;
 
         static RewardBasedVideoAd()
@@ -208,16 +196,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             this.adUnitId = adUnitId;
-            Engine.Later(0f, () =>
-            {
-                if (string.IsNullOrEmpty(adUnitId))
-                {
-                    OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "Invalid ad unit id" });
-                    return;
-                }
-                loaded = true;
-                OnAdLoaded?.Invoke(this, EventArgs.Empty);
-            });
+            Load();
         }
 
         public bool IsLoaded()
