@@ -198,10 +198,12 @@ public class AudioController : MonoBehaviour
 
     public void PlayCircleUp()
     {
+        PlaySoundNormal(circleUpClip);
     }
 
     public void PlayCircleDown()
     {
+        PlaySoundNormal(circleDownClip);
     }
 
     public void PlayBuyBtn()

@@ -57,6 +57,8 @@ public class MenuTests : GameTest
         Assert.False(Source("musicSource").isPlaying);
         Source("soundSourceNormal").lastOneShot = null;
         Click("StartUIController.PlayBtnSound");
+        Play();
+        LoseStage();
         Assert.Null(Source("soundSourceNormal").lastOneShot);
 
         Restart();
@@ -66,6 +68,8 @@ public class MenuTests : GameTest
         Assert.All(Knobs(SettingController._instance), k => Assert.Equal(new Vector3(79, 0, 0), k.localPosition));
         Assert.False(Source("musicSource").isPlaying);
         Click("StartUIController.PlayBtnSound");
+        Play();
+        LoseStage();
         Assert.Null(Source("soundSourceNormal").lastOneShot);
     }
 
@@ -143,6 +147,10 @@ public class MenuTests : GameTest
         Assert.True(music.isPlaying);
         Click("StartUIController.PlayBtnSound");
         Assert.Same(Clip("buttonClip"), Source("soundSourceNormal").lastOneShot);
+        Play();
+        Assert.Same(Clip("circleDownClip"), Source("soundSourceNormal").lastOneShot);
+        LoseStage();
+        Assert.Same(Clip("circleUpClip"), Source("soundSourceNormal").lastOneShot);
 
         Data.giftFree = 1;
         Click("StartUIController.GetGift");
@@ -159,6 +167,8 @@ public class MenuTests : GameTest
         Wait(2);
         Source("soundSourceNormal").lastOneShot = null;
         Click("StartUIController.PlayBtnSound");
+        Play();
+        LoseStage();
         Assert.Null(Source("soundSourceNormal").lastOneShot);
         Assert.Equal(1f, music.volume, 3);
     }
