@@ -40,12 +40,14 @@ public class BaseService : MonoBehaviour
     {
         AdsController.OnInterstitialOpening += InterstitialOpening;
         AdsController.OnInterstitialClosed += InterstitialClosed;
+        InAppManager.OnBoughtAds += AdsBought;
     }
 
     void OnDisable()
     {
         AdsController.OnInterstitialOpening -= InterstitialOpening;
         AdsController.OnInterstitialClosed -= InterstitialClosed;
+        InAppManager.OnBoughtAds -= AdsBought;
     }
 
     public static void LogEvent(string eventName)
@@ -124,6 +126,13 @@ public class BaseService : MonoBehaviour
     bool IsAdsAllowed()
     {
         return isHaveAds && !IsAdsBought();
+    }
+
+    // a verified no-ads in-app removes the ads as the store's RemoveAds does
+    void AdsBought()
+    {
+        PlayerPrefs.SetString("RemoveAds", "true");
+        ShowAds(true);
     }
 
     void InterstitialOpening()

@@ -454,5 +454,12 @@ public class ShopTests : GameTest
         Assert.True(Data.userPaying);
         Assert.True(Logged("Event: AdsBuyComplete"));
         Assert.Equal(20200, Data.curCoins);
+        for (int run = 0; run < 2; run++)
+        {
+            Assert.False(AdsController.instance.isShowBannerAdmob);
+            LoseAGame();
+            Assert.False(Logged("InterstitialOpening"));
+            Restart();
+        }
     }
 }
