@@ -29,7 +29,7 @@ public static class Program
             {
                 Run(words);
             }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidOperationException)
+            catch (Exception e)
             {
                 Console.WriteLine("? " + e.Message);
             }
@@ -39,6 +39,8 @@ public static class Program
 
     static void Run(string[] words)
     {
+        if (words.Length < 2 && (words[0] == "key" || words[0] == "wait" || words[0] == "click"))
+            throw new ArgumentException(words[0] + " needs a word after it");
         switch (words[0])
         {
             case "tap":
@@ -65,31 +67,50 @@ public static class Program
         }
     }
 
-    /// <summary>A button press: calls the public method on the scene's object of that type.</summary>
+    /// <summary>Grants that only a paid purchase or a boss win calls: no button does.</summary>
+    static readonly string[] grants = { "StartUIController.BuyWeaponPack", "StartUIController.UnlockWeapon" };
+
+    /// <summary>A button press: calls the first public method of that name on the scene's object
+    /// of that type that takes the words; optional parameters left out take their defaults.</summary>
     public static string Click(string call, params string[] args)
     {
+        if (grants.Contains(call))
+            return "refused: " + call + " is granted only by a paid purchase or a boss win";
         EventSystem events = Object.FindObjectOfType<EventSystem>();
         if (events != null && !events.enabled)
             return "refused: touches are disabled";
         string[] parts = call.Split('.');
+        if (parts.Length != 2)
+            throw new ArgumentException("click needs TYPE.METHOD");
         MonoBehaviour target = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == parts[0])
             ?? throw new ArgumentException("no " + parts[0] + " in the scene");
-        MethodInfo method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-            .FirstOrDefault(m => m.Name == parts[1] && m.GetParameters().Length == args.Length)
-            ?? throw new ArgumentException("no " + call + " with " + args.Length + " arguments");
-        ParameterInfo[] parameters = method.GetParameters();
-        object[] values = new object[args.Length];
-        for (int i = 0; i < args.Length; i++)
-            values[i] = Argument(target, parameters[i].ParameterType, args[i]);
-        try
+        Exception refusal = new ArgumentException("no " + call + " with " + args.Length + " arguments");
+        foreach (MethodInfo method in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == parts[1]))
         {
-            method.Invoke(target, values);
+            ParameterInfo[] parameters = method.GetParameters();
+            if (args.Length > parameters.Length || parameters.Skip(args.Length).Any(p => !p.IsOptional))
+                continue;
+            object[] values;
+            try
+            {
+                values = parameters.Select((p, i) => i < args.Length ? Argument(target, p.ParameterType, args[i]) : Type.Missing).ToArray();
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
+            {
+                refusal = e;
+                continue;
+            }
+            try
+            {
+                method.Invoke(target, values);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+            }
+            return "clicked " + call;
         }
-        catch (TargetInvocationException e)
-        {
-            Debug.LogException(e.InnerException);
-        }
-        return "clicked " + call;
+        throw refusal;
     }
 
     /// <summary>Numbers and words as given; a Transform or GameObject by the name of the field
@@ -105,7 +126,8 @@ public static class Program
         FieldInfo field = target.GetType().GetField(text, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             ?? throw new ArgumentException("no field " + text + " on " + target.GetType().Name);
         object value = field.GetValue(target);
-        GameObject go = value as GameObject ?? (value as Component)?.gameObject;
+        GameObject go = value as GameObject ?? (value as Component)?.gameObject
+            ?? throw new ArgumentException("field " + text + " holds no Transform or GameObject");
         return type == typeof(GameObject) ? go : go.GetComponent(type);
     }
 }

@@ -73,7 +73,7 @@ public static class Scenes
         foreach (Type type in new[] { typeof(AdsController), typeof(AdsAdmobScript), typeof(AdsFANScript),
             typeof(AdsUnityScript), typeof(BaseService), typeof(IAPController), typeof(ColorController), typeof(LevelGenerator),
             typeof(PowerUpController), typeof(GameUIController), typeof(WeaponsUIController), typeof(GameController),
-            typeof(StartUIController), typeof(AudioController), typeof(UIAnimController), typeof(SettingController), typeof(NodeScaleOpenScript), typeof(iPhoneXFix) })
+            typeof(StartUIController), typeof(AudioController), typeof(UIAnimController), typeof(SettingController), typeof(iPhoneXFix) })
             new GameObject(type.Name, typeof(RectTransform), type);
         new GameObject("InAppManager", typeof(InAppVerifier), typeof(InAppManager));
         new GameObject("ScrollBtnScript", typeof(RectTransform), typeof(Button), typeof(ScrollBtnScript));
@@ -102,6 +102,16 @@ public static class Scenes
 
         foreach (MonoBehaviour script in Object.FindObjectsOfType<MonoBehaviour>().Where(s => s.GetType().Assembly == typeof(GameController).Assembly))
             Fill(script, script.GetType().Name);
+
+        // Closed, as the scene file keeps them: what the game opens with SetActive(true) starts
+        // inactive, what it opens by scaling starts at scale 0. The leader board scales in as it opens.
+        StartUIController start = Find<StartUIController>();
+        GameController game = Find<GameController>();
+        start.leaderBoard.gameObject.AddComponent<NodeScaleOpenScript>();
+        foreach (Transform panel in new[] { start.leaderBoard, start.ratePanel, start.completePurchasePanel, start.starterPackContainer, game.cancelContinue })
+            panel.gameObject.SetActive(false);
+        foreach (Transform popup in start.starterPack.Concat(new[] { start.unlockedPanel, start.powerUpTransform, game.isSecondChancePanel.transform, game.powerTransform }))
+            popup.localScale = Vector3.zero;
     }
 
     static AnimNode Anim(UIAnimController.AnimNodeTag tag, bool autoPlay, RectTransform node, UIAnimController.AnimType type, Vector2 offset, DG.Tweening.Ease ease)

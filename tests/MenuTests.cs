@@ -183,6 +183,10 @@ public class MenuTests : GameTest
         Assert.InRange(logo.anchoredPosition.y, 300f, 399f);
         Wait(3);
         Assert.Equal(Vector2.zero, logo.anchoredPosition);
+        Click("StartUIController.OpenLeaderBoard");
+        Assert.Equal(0.9f, Menu.leaderBoard.localScale.x);
+        Wait(0.3f);
+        Assert.Equal(Vector3.one, Menu.leaderBoard.localScale);
         Play();
         Assert.Equal(new Vector2(0, -1200), menu.anchoredPosition);
         LoseStage();
@@ -199,9 +203,9 @@ public class MenuTests : GameTest
         Assert.InRange(rt.anchoredPosition.y, 9f, 12f);
         Wait(0.25f);
         Assert.Equal(new Vector2(100, 40), rt.anchoredPosition);
-        anim.ScaleTo(2, 0.2f);
+        Click("Animator2d.ScaleTo", 2, 0.2f);
         anim.ResizeTo(new Size(200, 100), 0.2f);
-        anim.FadeTo(0.5f, 0.2f, Easing.easeOut);
+        Click("Animator2d.FadeTo", 0.5f, 0.2f);
         Wait(0.2f);
         anim.ScaleBy(Vector3.one, 0.2f);
         anim.ResizeBy(new Size(10, -10), 0.2f);
@@ -216,13 +220,6 @@ public class MenuTests : GameTest
         Wait(0.5f);
         Assert.Equal(stopped, rt.anchoredPosition);
         Assert.InRange(stopped.x, 70f, 80f);
-
-        GameObject opening = Object.FindObjectOfType<NodeScaleOpenScript>().gameObject;
-        opening.SetActive(false);
-        opening.SetActive(true);
-        Assert.Equal(0.9f, opening.transform.localScale.x);
-        Wait(0.3f);
-        Assert.Equal(Vector3.one, opening.transform.localScale);
 
         Transform pressed = Get<Transform[]>(Object.FindObjectOfType<ScrollBtnScript>(), "objectsToScale")[0];
         Click("ScrollBtnScript.OnPointerDown", "press");
@@ -338,18 +335,20 @@ public class MenuTests : GameTest
     public void PanelsScaleInAndOutAndAnOpenPopupBlocksThrows()
     {
         Launch();
-        Menu.leaderBoard.gameObject.SetActive(false);
-        Menu.ratePanel.gameObject.SetActive(false);
+        Transform[] windows = { Menu.leaderBoard, Menu.ratePanel, Menu.completePurchasePanel, Game.cancelContinue };
+        Assert.All(windows, w => Assert.False(w.gameObject.activeSelf));
+        Transform[] popups = { Menu.unlockedPanel, Menu.powerUpTransform, Game.isSecondChancePanel.transform, Game.powerTransform };
+        Assert.All(popups, p => Assert.Equal(Vector3.zero, p.localScale));
+        Assert.Single(Menu.starterPack, p => p.localScale == Vector3.one);
         Click("StartUIController.OpenLeaderBoard");
         Click("StartUIController.OpenRatePanel");
         Assert.True(Menu.leaderBoard.gameObject.activeSelf && Menu.ratePanel.gameObject.activeSelf);
-        Menu.completePurchasePanel.localScale = Vector3.zero;
-        Click("StartUIController.Open", "completePurchasePanel");
+        Click("StartUIController.Open", "unlockedPanel");
         Wait(0.25f);
-        Assert.Equal(Vector3.one, Menu.completePurchasePanel.localScale);
-        Click("StartUIController.Close", "completePurchasePanel");
+        Assert.Equal(Vector3.one, Menu.unlockedPanel.localScale);
+        Click("StartUIController.Close", "unlockedPanel");
         Wait(0.25f);
-        Assert.Equal(Vector3.zero, Menu.completePurchasePanel.localScale);
+        Assert.Equal(Vector3.zero, Menu.unlockedPanel.localScale);
 
         Play();
         Click("StartUIController.UnlockPopup");

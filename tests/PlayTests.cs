@@ -1,5 +1,8 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>Jobs 1-7: start, play, lose, continue, power-ups, bosses, challenge.</summary>
@@ -19,6 +22,31 @@ public class PlayTests : GameTest
         Assert.True(AdsController.instance.isShowBannerAdmob);
         foreach (string key in new[] { "Played", "Vibration", "DateLogin", "TimeLoggin", "HighScore", "HighStage" })
             Assert.True(PlayerPrefs.HasKey(key), key);
+    }
+
+    [Fact]
+    public void TheStartAnswersMistypedLinesReadsOnAndRefusesTheGrants()
+    {
+        TextReader stdin = Console.In;
+        TextWriter stdout = Console.Out;
+        var output = new StringWriter();
+        Console.SetIn(new StringReader("wait 3\nclick\nclick InAppManager.OnVerifySuccess x\nclick StartUIController.Close starterPack\n"
+            + "click StartUIController.BuyWeaponPack 3\nclick StartUIController.UnlockWeapon 50\n"));
+        Console.SetOut(output);
+        try
+        {
+            Program.Main();
+        }
+        finally
+        {
+            Console.SetIn(stdin);
+            Console.SetOut(stdout);
+        }
+        string[] lines = output.ToString().Split('\n');
+        Assert.Equal(3, lines.Count(l => l.StartsWith("? ")));
+        Assert.Equal(2, lines.Count(l => l.StartsWith("refused: ") && l.EndsWith("only by a paid purchase or a boss win")));
+        Assert.Equal(1, Data.allGuns.Sum());
+        Assert.True(Engine.HasQuit);
     }
 
     [Fact]

@@ -64,7 +64,6 @@ public class ShopTests : GameTest
         Assert.Equal(1 / 16f, Shop.remainImgVideo.fillAmount);
         Assert.All(Shop.remainTextBoss, t => Assert.Equal("0/32 KNIVES UNLOCKED", t.text));
 
-        Menu.starterPackContainer.gameObject.SetActive(false);
         Click("StartUIController.WeaponBtnPressed", 5);
         Click("StartUIController.BuyWeapon");
         Wait(0.6f);
