@@ -217,15 +217,13 @@ public class AdsController : MonoBehaviour
     internal void _OnInterstitialClosed()
     {
         SpashController.isViewedAds = true;
-        // The static events are raised without a null check, so at least one listener must be
-        // subscribed before an ad opens or closes.
-        OnInterstitialClosed();
+        OnInterstitialClosed?.Invoke();
     }
 
     internal void _OnInterstitialOpenning()
     {
         SpashController.isViewedAds = true;
-        OnInterstitialOpening();
+        OnInterstitialOpening?.Invoke();
     }
 
     internal void _OnInterstitialClicked()
@@ -251,7 +249,7 @@ public class AdsController : MonoBehaviour
 
     internal void _OnRewardedVideoComplete()
     {
-        OnRewardedVideoComplete();
+        OnRewardedVideoComplete?.Invoke();
     }
     #endregion
     #endregion

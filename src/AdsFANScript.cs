@@ -140,6 +140,10 @@ public class AdsFANScript : MonoBehaviour
         // load.
         isLoadedInterstitial = false;
 
+        if (interstitialAd)
+        {
+            interstitialAd.Dispose();
+        }
         interstitialAd = new FAN.InterstitialAd(idFANInterstitial);
         interstitialAd.Register(gameObject);
 

@@ -332,7 +332,7 @@ public class Animator2d : MonoBehaviour
 
         if (animationTime == 0)
         {
-            rTransform.sizeDelta = new Vector2(targetValue.width, targetValue.height);
+            rTransform.sizeDelta += new Vector2(targetValue.width - rTransform.rect.width, targetValue.height - rTransform.rect.height);
             yield return null;
         }
 
@@ -346,7 +346,7 @@ public class Animator2d : MonoBehaviour
 
             float factor = ProgressFactorWithTime((restTime / animationTime), easing);
             Size newSize = targetValue - deltaValue * factor;
-            rTransform.sizeDelta = new Vector2(newSize.width, newSize.height);
+            rTransform.sizeDelta += new Vector2(newSize.width - rTransform.rect.width, newSize.height - rTransform.rect.height);
 
             yield return null;
 

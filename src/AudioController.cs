@@ -31,8 +31,7 @@ public class AudioController : MonoBehaviour
 
 
     /// <summary>
-    /// Only the first instance registers and survives scene loads; later copies stay alive but
-    /// never become the instance.
+    /// Only the first instance registers and survives scene loads; later copies are destroyed.
     /// </summary>
     void Awake()
     {
@@ -40,6 +39,10 @@ public class AudioController : MonoBehaviour
         {
             instance = this;
             DontDestroyOnLoad(gameObject);
+        }
+        else
+        {
+            DestroyImmediate(gameObject);
         }
     }
 

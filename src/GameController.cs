@@ -49,6 +49,7 @@ public class GameController : MonoBehaviour {
     Transform cameraMainTR;
 
     int weaponsCount;
+    int weaponsInFlight;
 
     int firstCycleDegree;
     int secondCycleDegree;
@@ -142,9 +143,7 @@ public class GameController : MonoBehaviour {
         // high stage
         if (!PlayerPrefs.HasKey("HighStage"))
         {
-            // First run stores highScore under the HighStage key, while highStage itself keeps its
-            // serialized value.
-            PlayerPrefs.SetInt("HighStage", highScore);
+            PlayerPrefs.SetInt("HighStage", highStage);
         }
         else
         {
@@ -199,6 +198,7 @@ public class GameController : MonoBehaviour {
 		this.firstCycleDegree = firstCycleDegree;
 		this.secondCycleDegree = secondCycleDegree;
 		this.weaponsCount = weaponsCount;
+		weaponsInFlight = 0;
 		allWeaponNum = weaponsCount;
 
 		// Cycle mode's first swing uses the full first angle; later swings use half angles.
@@ -277,6 +277,7 @@ public class GameController : MonoBehaviour {
 			// values make slower throws.
 			arrowsArray[0].tr.DOMoveY(weaponPenetration, weapons.WeaponSpeed);
 			arrowsArray.RemoveAt(0);
+			weaponsInFlight++;
 
 			if (arrowsArray.Count > 0) {
                 StartCoroutine(AppearWeapon(arrowsArray[0].gameObject));
@@ -291,9 +292,10 @@ public class GameController : MonoBehaviour {
 
     public void WeaponOnCircle() {
         ac.PlayContact();
-        // weaponsCount drops on tap, not on impact, so it reaches zero as the last thrown weapon
-        // lands.
-        if (weaponsCount <= 0) {
+        weaponsInFlight--;
+        // weaponsCount drops on tap, not on impact, so the stage is won when it is zero and no
+        // thrown weapon is still on its way.
+        if (weaponsCount <= 0 && weaponsInFlight <= 0) {
             isWeaponHit = true;
             StartCoroutine(WinWait());
         }
@@ -336,6 +338,7 @@ public class GameController : MonoBehaviour {
 	/// Extra Continue power-up, ad-based continue popup, or game over.
 	/// </summary>
 	public void WeaponOnWeapon(){
+        weaponsInFlight--;
         ShakeCamera();
 
         // roll dice msg
@@ -456,7 +459,7 @@ public class GameController : MonoBehaviour {
     // Corutine if not click cancelContinue
     IEnumerator Coundown()
     {        
-        StartCoroutine(OpenClosePopupContinue());
+        StartCoroutine("OpenClosePopupContinue");
         yield return new WaitForSeconds(5f);
         GameOver();
         isSecondChancePanel.transform.DOScale(Vector3.zero, 0.1f);
@@ -466,6 +469,7 @@ public class GameController : MonoBehaviour {
     void CancelCoundown()
     {
         StopCoroutine("Coundown");
+        StopCoroutine("OpenClosePopupContinue");
         cancelContinue.gameObject.SetActive(false);
     }
 
@@ -476,8 +480,9 @@ public class GameController : MonoBehaviour {
         {
             CancelCoundown();
             BaseService._instance.ShowRewardVideo();
-            // The handler is added only after the ad is requested. WatchRewardFinished removes it
-            // once the video finishes.
+            // The handler is added only after the ad is requested, once however often this is
+            // pressed. WatchRewardFinished removes it once the video finishes.
+            AdsController.OnRewardedVideoComplete -= new AdsController.InterstitialEvent(WatchRewardFinished);
             AdsController.OnRewardedVideoComplete += new AdsController.InterstitialEvent(WatchRewardFinished);
         }
         else

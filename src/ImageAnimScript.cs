@@ -45,6 +45,9 @@ public class ImageAnimScript : MonoBehaviour
         spritesCount = animSprites.Length;
         if (randomSpr == true)
             spriteIndex = Random.Range(0, spritesCount - 2);
+        else if (spriteIndex >= spritesCount - 1)
+            spriteIndex = 0;
+        StopAllCoroutines();
         StartCoroutine(AnimRoutine());
     }
 

@@ -57,7 +57,7 @@ public class LevelGenerator : MonoBehaviour
             {
                 poolIndex = UnityEngine.Random.Range(0, 13);
             }
-            else if (DataManager.instance.curLvl > 6 && DataManager.instance.curLvl < 10)
+            else if (DataManager.instance.curLvl > 5 && DataManager.instance.curLvl < 10)
             {
                 poolIndex = UnityEngine.Random.Range(13, 25);
             }

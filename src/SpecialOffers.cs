@@ -15,7 +15,7 @@ static class SpecialOffers
         int i = 0;
         foreach (string line in data)
         {
-            if (i > 0)
+            if (i > 0 && line.Trim().Length > 0)
             { // здесь i > 0 обозначает что первую строку мы пропускаем так как в ней хранятся названия полей
                 string[] row = line.Split(new char[] { fieldSeperator });
                 res.Add(new Hashtable() { { "OfferLvl", int.Parse(row[0]) }, { "OfferStr", row[1] } });

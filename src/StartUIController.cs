@@ -684,6 +684,7 @@ public class StartUIController : MonoBehaviour {
 		}
 		
 		wuc.FirstOpen();
+		CheckRandomUnlocked();
 	}
 	
 	public void BuyWeapon() 
@@ -1116,8 +1117,9 @@ public class StartUIController : MonoBehaviour {
 			GameController.instance.btnContinueBtn.interactable = false;
 			buyVideoBtn.GetComponent<Button>().interactable = false;
 			
-			// The handler removes itself in WatchRewardFinished, so each started video pays out
-			// once.
+			// Subscribed once however many videos were started; the handler removes itself in
+			// WatchRewardFinished, so each finished video pays out once.
+			AdsController.OnRewardedVideoComplete -= WatchRewardFinished;
 			AdsController.OnRewardedVideoComplete += WatchRewardFinished;
 		} 
 		

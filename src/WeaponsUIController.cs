@@ -147,7 +147,7 @@ public class WeaponsUIController : MonoBehaviour
                 weaponBtnIcon[i].sprite = weaponSpr[i];
             }
 
-            if (dm.allGuns[i] == 0) {
+            if (dm.allGuns[weapons.arrows[i].globalIndex - 1] == 0) {
                 if (curTouchWeaponIndex == i)
                 {
                     weaponBtnImg[i].sprite = btnViewSpr;
@@ -207,7 +207,7 @@ public class WeaponsUIController : MonoBehaviour
 
             weaponBtnImg[curTouchWeaponIndex].sprite = btnViewSpr;
             weaponBtnImg[curTouchWeaponIndex].color = Color.white;
-            if (dm.allGuns[lastIndex] > 0)
+            if (dm.allGuns[weapons.arrows[lastIndex].globalIndex - 1] > 0)
             {
                 weaponBtnImg[lastIndex].sprite = btnViewSpr;
                 weaponBtnImg[lastIndex].color = weapons.uiColor;

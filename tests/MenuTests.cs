@@ -171,6 +171,11 @@ public class MenuTests : GameTest
         LoseStage();
         Assert.Null(Source("soundSourceNormal").lastOneShot);
         Assert.Equal(1f, music.volume, 3);
+
+        // a reloaded scene's own controller gives way to the one kept: one theme plays
+        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(1);
+        Wait(3);
+        Assert.Single(Object.FindObjectsOfType<AudioController>());
     }
 
     [Fact]
@@ -240,6 +245,31 @@ public class MenuTests : GameTest
         }
         Assert.Contains("0123", shown);
         Assert.Contains("30", shown);
+    }
+
+    [Fact]
+    public void ImageFramesRunOnceAfterTheFirstStartAndGoOnAfterBeingHiddenOnTheLastFrame()
+    {
+        Launch();
+        ImageAnimScript frames = Object.FindObjectOfType<ImageAnimScript>();
+        Sprite[] sprites = Get<Sprite[]>(frames, "animSprites");
+        string Shown(int count)
+        {
+            string shown = "";
+            for (int i = 0; i < count; i++, Engine.Frame())
+                shown += Array.IndexOf(sprites, frames.GetComponent<SpriteRenderer>().sprite);
+            return shown;
+        }
+        string run = Shown(120);
+        Assert.Contains("1122330", run);
+        Assert.DoesNotContain("31", run);
+
+        Set(frames, "randomSpr", false);
+        while (Array.IndexOf(sprites, frames.GetComponent<SpriteRenderer>().sprite) != 3)
+            Engine.Frame();
+        frames.gameObject.SetActive(false);
+        frames.gameObject.SetActive(true);
+        Assert.StartsWith("1122330", Shown(8));
     }
 
     [Fact]

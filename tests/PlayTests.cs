@@ -115,5 +115,7 @@ public class PlayTests : GameTest
         Assert.False(Game.isWeaponHit);
         Throw();
         Assert.Equal(2, GameUIController.instance.score);
+        Wait(1);
+        Assert.False(Game.cancelContinue.gameObject.activeSelf);
     }
 }

@@ -216,6 +216,13 @@ public class ShopTests : GameTest
             if (c.video)
                 Assert.Equal("3 Remain", Menu.gunBuyVideoCost.text);
         }
+
+        // once Transfer swaps slots 0 and 5, slot 5 holds the knife with globalIndex 1, not owned
+        Weapons weapons = Get<Weapons>(Shop, "weapons");
+        Set(weapons, "to", 5);
+        weapons.Transfer();
+        Shop.FirstOpen();
+        Assert.Equal(Color.white, Get<Image[]>(Shop, "weaponBtnImg")[5].color);
     }
 
     [Fact]
@@ -247,6 +254,19 @@ public class ShopTests : GameTest
         Assert.Equal(16, PlayerPrefs.GetInt("Normal1000Knife"));
         Assert.False(Menu.random1000.gameObject.activeSelf);
         Assert.Equal(32, Data.allGuns.Sum());
+    }
+
+    [Fact]
+    public void APackThatCompletesAGroupHidesItsRandomBuy()
+    {
+        UnityPurchasing.payForTests = true;
+        Launch();
+        Data.allGuns = Enumerable.Range(0, 80).Select(k => k < 16 && k != 11 ? 1 : 0).ToList();
+        Assert.True(Menu.random250.gameObject.activeSelf);
+
+        Click("StartUIController.OnBuyStarterPack1");
+        Wait(0.1f);
+        Assert.False(Menu.random250.gameObject.activeSelf);
     }
 
     [Fact]

@@ -232,6 +232,29 @@ public class StageTests : GameTest
     }
 
     [Fact]
+    public void ASlowLastKnifeLosesOnTheKnifeAheadAndAContinueWatchedTwiceWinsOnce()
+    {
+        Launch();
+        Play();
+        for (int i = 0; i < 3; i++)
+            Throw();
+        Get<Weapons>(Game, "weapons").WeaponSpeed = 0.5f;
+        WaitForClearLanding();
+        Tap();
+        Wait(0.3f);
+        Tap();
+        Wait(0.6f);
+        Assert.Equal(1, Data.curLvl);
+        Assert.Equal(GameController.GameState.GameOver, Game.gState);
+
+        Wait(1);
+        Click("GameController.WatchSecondChanceRewardVideo");
+        Click("GameController.WatchSecondChanceRewardVideo");
+        Wait(1.5f);
+        Assert.Equal(2, Data.curLvl);
+    }
+
+    [Fact]
     public void AWinPendingWhenTheLastKnifeHitsAKnifeIsIgnoredAndCancelEndsTheGameOnce()
     {
         Launch();
