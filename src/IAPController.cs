@@ -197,7 +197,6 @@ public class IAPController : MonoBehaviour, IStoreListener
             Debug.Log("You Have Bough unlockAll");
 
             StartUIController.instance.BuyWeaponPack(3);
-            StartUIController.instance.CheckRandomUnlocked();
             PlayerPrefs.SetString("UnlockAll", "true");
             PlayerPrefs.SetString("Premium", "true");
             PlayerPrefs.SetString("RemoveAds", "true");

@@ -253,11 +253,12 @@ public class MenuTests : GameTest
         Launch();
         ImageAnimScript frames = Object.FindObjectOfType<ImageAnimScript>();
         Sprite[] sprites = Get<Sprite[]>(frames, "animSprites");
+        int Index() => Array.IndexOf(sprites, frames.GetComponent<SpriteRenderer>().sprite);
         string Shown(int count)
         {
             string shown = "";
             for (int i = 0; i < count; i++, Engine.Frame())
-                shown += Array.IndexOf(sprites, frames.GetComponent<SpriteRenderer>().sprite);
+                shown += Index();
             return shown;
         }
         string run = Shown(120);
@@ -265,7 +266,7 @@ public class MenuTests : GameTest
         Assert.DoesNotContain("31", run);
 
         Set(frames, "randomSpr", false);
-        while (Array.IndexOf(sprites, frames.GetComponent<SpriteRenderer>().sprite) != 3)
+        while (Index() != 3)
             Engine.Frame();
         frames.gameObject.SetActive(false);
         frames.gameObject.SetActive(true);
