@@ -85,7 +85,7 @@ public class LevelGenerator : MonoBehaviour
         stringText.text = levelString;
         int obstCount = int.Parse(s[3]);
         int markCount = int.Parse(s[4]);
-        float coinCount = (float.Parse(s[5]));
+        float coinCount = float.Parse(s[5]);
         
         int angleToStep = 360;
         int angleStep = angleToStep / ((obstCount != 0) ? obstCount : 1);
@@ -95,7 +95,7 @@ public class LevelGenerator : MonoBehaviour
             for (int i = 0; i < obstCount; i++)
             {
                 GameObject go = Instantiate(obstacle, mainCircle);
-                go.transform.localPosition = new Vector3(Mathf.Sin(angleStep * i * 0.017453292f) * (circleScale - 0.05f * (markCount - 1)), Mathf.Cos(angleStep * i * 0.017453292f) * (circleScale - 0.05f * (markCount - 1)), 0);
+                go.transform.localPosition = new Vector3(Mathf.Sin(angleStep * i * Mathf.Deg2Rad) * (circleScale - 0.05f * (markCount - 1)), Mathf.Cos(angleStep * i * Mathf.Deg2Rad) * (circleScale - 0.05f * (markCount - 1)), 0);
                 go.transform.eulerAngles = new Vector3(0, 0, -angleStep * i);
                 go.name = "Obstacle_" + i;
                 gc.circleObjArray.Add(go.transform);
@@ -107,17 +107,17 @@ public class LevelGenerator : MonoBehaviour
         int coinStep = (int)(coinCount / ((obstCount != 0) ? obstCount : 1));
 
         
-        int spawineStap = 1;
+        int spawnStep = 1;
 
         if (coinStep == 0 && coinCount / obstCount == 0.5f)
         {
-            spawineStap = 2;
+            spawnStep = 2;
             coinStep = 1;
         }
 
         int coinAngleStep = angleStep / (coinStep + 1);
         
-        for (int i = 0; i < obstCount; i += spawineStap)
+        for (int i = 0; i < obstCount; i += spawnStep)
         {
             for (int j = 0; j < coinStep; j++)
             {
@@ -141,7 +141,7 @@ public class LevelGenerator : MonoBehaviour
                     go = Instantiate(coin, mainCircle);
                 }
 
-                go.transform.localPosition = new Vector3(Mathf.Sin((angleStep * i + coinAngleStep * (j + 1)) * 0.017453292f) * (circleScale + 0.3f), Mathf.Cos((angleStep * i + coinAngleStep * (j + 1)) * 0.017453292f) * (circleScale + 0.3f), 0);
+                go.transform.localPosition = new Vector3(Mathf.Sin((angleStep * i + coinAngleStep * (j + 1)) * Mathf.Deg2Rad) * (circleScale + 0.3f), Mathf.Cos((angleStep * i + coinAngleStep * (j + 1)) * Mathf.Deg2Rad) * (circleScale + 0.3f), 0);
                 go.name = "Coin_" + j;
                 gc.circleObjArray.Add(go.transform);
             }
@@ -179,10 +179,10 @@ public class LevelGenerator : MonoBehaviour
         int obstacleCount = UnityEngine.Random.Range(0, 6);
         int markLevel = UnityEngine.Random.Range(0, 4);
 
-        int heartCount = obstacleCount * UnityEngine.Random.Range(0, 3);
+        int coinCount = obstacleCount * UnityEngine.Random.Range(0, 3);
         levelString += string.Empty + obstacleCount + ",";
         levelString += string.Empty + markLevel + ",";
-        levelString += string.Empty + heartCount + ",";
+        levelString += string.Empty + coinCount + ",";
 
         levelString += string.Empty + UnityEngine.Random.Range(10, 21);
 

@@ -73,7 +73,7 @@ public class Weapon : MonoBehaviour
 
     IEnumerator EndFlash(float t) { 
         yield return new WaitForSeconds(t);
-        CircleController._instance.flashSprite.color = new Color(1f, 1f, 1f, 0f);;      
+        CircleController._instance.flashSprite.color = new Color(1f, 1f, 1f, 0f);      
     }
 
     //spr scale
@@ -96,7 +96,7 @@ public class Weapon : MonoBehaviour
         if (!gc.isChangeLvl) {
 
             //weapon
-            if(layer == 9 && active)
+            if(layer == Layers.Weapon && active)
             {
                 GameController.instance.isWeaponHit = true;
               
@@ -124,7 +124,7 @@ public class Weapon : MonoBehaviour
 
             }
             //wall
-            else if (layer == 11)
+            else if (layer == Layers.Obstacle)
             {
                 GameController.instance.isWeaponHit = true;
                 active = false;
@@ -154,7 +154,7 @@ public class Weapon : MonoBehaviour
                 
             }
             //coin
-            else if (layer == 10)
+            else if (layer == Layers.Coin)
             {
                 gc.WeaponOnCoin();
                 other.gameObject.SetActive(false);
@@ -165,7 +165,7 @@ public class Weapon : MonoBehaviour
                 other.gameObject.SetActive(false);
             }
             //circle
-            else if (layer == 8 && active)
+            else if (layer == Layers.Circle && active)
             {
                 tr.parent = other.transform;
                 paranted = true;
