@@ -61,7 +61,7 @@ public class GameController : MonoBehaviour {
     float addRotDegree;
     float sin;
 
-    int z = 1;
+    int rotationDirection = 1;
     public bool isSecondChance = true;
     bool isSecond = true;
 
@@ -233,9 +233,9 @@ public class GameController : MonoBehaviour {
 
 		// set direction roation
 		if (gameSpeed < 0f) {
-			z = -1;
+			rotationDirection = -1;
 		} else {
-			z = 1;
+			rotationDirection = 1;
 		}
 
 		// set start weapon
@@ -482,8 +482,8 @@ public class GameController : MonoBehaviour {
             BaseService._instance.ShowRewardVideo();
             // The handler is added only after the ad is requested, once however often this is
             // pressed. WatchRewardFinished removes it once the video finishes.
-            AdsController.OnRewardedVideoComplete -= new AdsController.InterstitialEvent(WatchRewardFinished);
-            AdsController.OnRewardedVideoComplete += new AdsController.InterstitialEvent(WatchRewardFinished);
+            AdsController.OnRewardedVideoComplete -= WatchRewardFinished;
+            AdsController.OnRewardedVideoComplete += WatchRewardFinished;
         }
         else
         {
@@ -503,7 +503,7 @@ public class GameController : MonoBehaviour {
         // Handles the case where the fatal collision was the last weapon: the level is won once
         // play resumes.
         StartCoroutine("WinRoutine");
-        AdsController.OnRewardedVideoComplete -= new AdsController.InterstitialEvent(WatchRewardFinished);
+        AdsController.OnRewardedVideoComplete -= WatchRewardFinished;
     }
 
     IEnumerator WinRoutine()
@@ -543,12 +543,12 @@ public class GameController : MonoBehaviour {
         {
             highScore = GameUIController.instance.score;
             PlayerPrefs.SetInt("HighScore", highScore);
-            StartUIController.instance.highScoreText.text = "SCORE " + (highScore).ToString();
+            StartUIController.instance.highScoreText.text = "SCORE " + highScore.ToString();
             Debug.Log(highScore+ " highscore");
 
             highStage = dm.curLvl;
             PlayerPrefs.SetInt("HighStage", highStage);
-            StartUIController.instance.highStageText.text = "STAGE " + (highStage).ToString();
+            StartUIController.instance.highStageText.text = "STAGE " + highStage.ToString();
             Debug.Log(highStage + " highStage");
             sui.OpenLeaderBoard();
         }
@@ -667,7 +667,7 @@ public class GameController : MonoBehaviour {
                 lightShield.color = new Color(0.83f, 0.46f, 1f);
             }
 
-            canvasAnim.GetComponent<Animator>().SetBool("IsBoss", true);
+            canvasAnim.SetBool("IsBoss", true);
             StartCoroutine(PrePlaygame());
         }
         else
@@ -692,7 +692,7 @@ public class GameController : MonoBehaviour {
     IEnumerator PrePlaygame()
     {
         yield return new WaitForSeconds(2f);
-        canvasAnim.GetComponent<Animator>().SetBool("IsBoss", false);
+        canvasAnim.SetBool("IsBoss", false);
         for (int i = 0; i < 2; i++)
         {
             CircleController._instance.shieldImg[i].transform.DOScale(new Vector3(0, 0, 0), 0.05f);
@@ -753,12 +753,12 @@ public class GameController : MonoBehaviour {
 		sin = Mathf.Sin (circleColliderRot.z * 0.037453294f);
 
 		if (rType == RotationType.Infinite) {
-			circleCollider.eulerAngles = circleColliderRot * z;
+			circleCollider.eulerAngles = circleColliderRot * rotationDirection;
 		} else if (rType == RotationType.Balance) {
-			circleCollider.eulerAngles = new Vector3 (0f, 0f, firstCycleDegree * sin * z);
+			circleCollider.eulerAngles = new Vector3 (0f, 0f, firstCycleDegree * sin * rotationDirection);
 		} else if (rType == RotationType.Cycle) {
 			if (step == 1) {
-				circleCollider.eulerAngles = new Vector3 (0f, 0f, (fromRotDegree + addRotDegree * sin) * z);
+				circleCollider.eulerAngles = new Vector3 (0f, 0f, (fromRotDegree + addRotDegree * sin) * rotationDirection);
 
 				// Near a sine peak, the current angle becomes the new base and the swing switches
 				// to the second amplitude with the sign reversed. Integer halving rounds odd
@@ -770,7 +770,7 @@ public class GameController : MonoBehaviour {
 					addRotDegree = secondCycleDegree / 2;
 				}
 			} else {
-				circleCollider.eulerAngles = new Vector3 (0f, 0f, (fromRotDegree + addRotDegree * -sin) * z);
+				circleCollider.eulerAngles = new Vector3 (0f, 0f, (fromRotDegree + addRotDegree * -sin) * rotationDirection);
 
 				if (sin <= -0.998f) {
 					step = 1;
