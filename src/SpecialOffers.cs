@@ -9,8 +9,8 @@ static class SpecialOffers
     public static List<Hashtable> readOffers()
     {
         List<Hashtable> res = new List<Hashtable>();
-        TextAsset testData = (TextAsset)Resources.Load("Offers", typeof(TextAsset));
-        string[] data = testData.text.Split(new char[] { lineSeperater });
+        TextAsset offersData = (TextAsset)Resources.Load("Offers", typeof(TextAsset));
+        string[] data = offersData.text.Split(new char[] { lineSeperater });
 
         int i = 0;
         foreach (string line in data)

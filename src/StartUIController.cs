@@ -290,15 +290,15 @@ public class StartUIController : MonoBehaviour {
 			timeLogin = PlayerPrefs.GetInt("TimeLoggin");
 		}
 		
-		var difFerence = currentDate.Subtract(oldDate);
-		var result = difFerence.ToString();
+		var difference = currentDate.Subtract(oldDate);
+		var result = difference.ToString();
 		var splitResult = result.Split(':');
 		
 		Debug.Log(splitResult[0] + " b0" );
 
 		// The cast truncates, so a gap of 59 minutes counts as 0 hours and does not raise the
 		// login count.
-		if ((int)difFerence.TotalHours > 0)
+		if ((int)difference.TotalHours > 0)
 		{
 			timeLogin++;
 
@@ -594,7 +594,7 @@ public class StartUIController : MonoBehaviour {
 	/// </summary>
 	public void BuyWeaponPack(int index)
 	{
-		var array = new int[1];
+		var packSlots = new int[1];
 
 		int[] knifePackAdventure = new []
 		{
@@ -614,7 +614,7 @@ public class StartUIController : MonoBehaviour {
 			30
 		};
 		
-		int[] knifePackLegenndary = new []
+		int[] knifePackLegendary = new []
 		{
 			8, 
 			1,
@@ -629,42 +629,42 @@ public class StartUIController : MonoBehaviour {
 			47
 		};
 
-		var knifePackBossers = new int[dm.allGuns.Count];
+		var knifePackAll = new int[dm.allGuns.Count];
 	
 		if (index == 0)
 		{
-			array = knifePackAdventure;
+			packSlots = knifePackAdventure;
 		}
 		
 		if (index == 1)
 		{
-			array = knifePackBlacksmith;
+			packSlots = knifePackBlacksmith;
 		}
 		
 		if (index == 2)
 		{
-			array = knifePackLegenndary;
+			packSlots = knifePackLegendary;
 		}
 		
 		if (index == 3)
 		{
 			for (int i = 0; i < dm.allGuns.Count; i++)
 			{
-				knifePackBossers[i] = i;
+				knifePackAll[i] = i;
 			}
 
-			array = knifePackBossers;
+			packSlots = knifePackAll;
 		}
 
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < packSlots.Length; i++)
 		{
 			List<int> allGun = dm.allGuns;
 			
 			// Knives that are already owned are skipped so the group counters in
 			// CheckNumberUnlocked are not counted twice.
-			if (allGun[weapons.arrows[array[i]].globalIndex - 1] != 1)
+			if (allGun[weapons.arrows[packSlots[i]].globalIndex - 1] != 1)
 			{
-				allGun[weapons.arrows[array[i]].globalIndex - 1] = 1;
+				allGun[weapons.arrows[packSlots[i]].globalIndex - 1] = 1;
 				dm.allGuns = allGun;
 			
 				int tmp = 0;
@@ -678,7 +678,7 @@ public class StartUIController : MonoBehaviour {
 				// path.
 				if (tmp == 2) dm.MakeNativeReview();
 				
-				CheckNumberUnlocked(array[i]);
+				CheckNumberUnlocked(packSlots[i]);
 			}
 			
 		}
@@ -749,7 +749,7 @@ public class StartUIController : MonoBehaviour {
 		{
 			videoKnifeUnlocked++;
 			PlayerPrefs.SetFloat("VideoKnife", videoKnifeUnlocked);
-			wuc.remainTextVideo.text = (videoKnifeUnlocked) + "/16 KNIVES UNLOCKED";
+			wuc.remainTextVideo.text = videoKnifeUnlocked + "/16 KNIVES UNLOCKED";
 			wuc.remainImgVideo.fillAmount = videoKnifeUnlocked / 16f;
 		}
 
@@ -760,7 +760,7 @@ public class StartUIController : MonoBehaviour {
 			
 			for(int i = 0; i < 2; i++)
 			{
-				wuc.remainTextBoss[i].text = (bossKnifeUnlocked) + "/32 KNIVES UNLOCKED";
+				wuc.remainTextBoss[i].text = bossKnifeUnlocked + "/32 KNIVES UNLOCKED";
 				wuc.remainImgBoss[i].fillAmount = bossKnifeUnlocked / 32f;
 			}
 		}
@@ -1054,9 +1054,9 @@ public class StartUIController : MonoBehaviour {
 	}
 
 	void GetCoinsFromGift(int ammount) {
-		int b = dm.curCoins;
+		int coinsBefore = dm.curCoins;
 		dm.curCoins += ammount;
-		StartCoroutine(TextLabelUpdate(allCoinsText, b, dm.curCoins, 1f));
+		StartCoroutine(TextLabelUpdate(allCoinsText, coinsBefore, dm.curCoins, 1f));
 		MakeCoins(giftReadyNode.transform.position);
 	}
 	/// <summary>
@@ -1174,10 +1174,10 @@ public class StartUIController : MonoBehaviour {
 
 	void GetCoinsFromVideo(int ammount) 
 	{
-		int b = dm.curCoins;
+		int coinsBefore = dm.curCoins;
 		dm.curCoins += ammount;
 		WeaponsUIController._instance.videoWatched++;
-		StartCoroutine(TextLabelUpdate(allCoinsText, b, dm.curCoins, 1f));
+		StartCoroutine(TextLabelUpdate(allCoinsText, coinsBefore, dm.curCoins, 1f));
 	}
 
 	public void SettingsBtnPressed() {
@@ -1426,8 +1426,8 @@ public class StartUIController : MonoBehaviour {
 	/// from 1200 down to 950.
 	/// </summary>
 	void SpendCoins(int ammount) {
-		int b = dm.curCoins + ammount;
-		StartCoroutine(TextLabelUpdate(allCoinsText, b, dm.curCoins));
+		int coinsBefore = dm.curCoins + ammount;
+		StartCoroutine(TextLabelUpdate(allCoinsText, coinsBefore, dm.curCoins));
 	}
 	
 	/// <summary>
@@ -1574,7 +1574,7 @@ public class StartUIController : MonoBehaviour {
 	public void ClosePopup(Transform transform)
 	{
 		transform.DOScale(Vector3.zero, .2f);
-		StartCoroutine(IsweaponHit());
+		StartCoroutine(PopupClosedRoutine());
 	}
 
 	public void CloseUnlockPopup()
@@ -1598,16 +1598,16 @@ public class StartUIController : MonoBehaviour {
 	{
 		yield return new WaitForSeconds(2.5f);
 		PowerUpController._instance.expGainText.transform.DOScale(Vector3.zero, 0.2f);
-		powerUpTransform.DOScale(Vector3.zero, .2f).OnComplete(IsWeaponHit);
+		powerUpTransform.DOScale(Vector3.zero, .2f).OnComplete(PowerUpPanelClosed);
 	}
 	
-	IEnumerator IsweaponHit()
+	IEnumerator PopupClosedRoutine()
 	{
 		yield return new WaitForSeconds(0.5f);
 		GameController.instance.isPopupOpen = false;
 	}
 
-	void IsWeaponHit()
+	void PowerUpPanelClosed()
 	{
 		GameController.instance.isPopupOpen = false;
 		backPowerupBtn.interactable = true;
