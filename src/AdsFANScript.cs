@@ -57,8 +57,7 @@ public class AdsFANScript : MonoBehaviour
         }
         // A new AdView is made on each call; the previous one is replaced without being disposed
         // here.
-        FAN.AdView adView = new FAN.AdView(idFANBanner, FAN.AdSize.BANNER_HEIGHT_50);
-        adViewBanner = adView;
+        adViewBanner = new FAN.AdView(idFANBanner, FAN.AdSize.BANNER_HEIGHT_50);
 
         adViewBanner.Register(gameObject);
         adViewBanner.AdViewDidLoad = (() => {
@@ -82,7 +81,7 @@ public class AdsFANScript : MonoBehaviour
             }
 
         });
-        adView.AdViewDidFailWithError = ((string error) => {
+        adViewBanner.AdViewDidFailWithError = ((string error) => {
             if (isLog)
             {
                 Debug.Log("AAAA Ads view failed to load with error: " + error);
@@ -91,7 +90,7 @@ public class AdsFANScript : MonoBehaviour
             AdsController.instance._OnBannerLoadFailed();
         });
 
-        adView.AdViewWillLogImpression = (() => {
+        adViewBanner.AdViewWillLogImpression = (() => {
             if (isLog)
             {
                 Debug.Log("AAAA Ads view logged impression.");
@@ -99,7 +98,7 @@ public class AdsFANScript : MonoBehaviour
 
         });
 
-        adView.AdViewDidClick = (() => {
+        adViewBanner.AdViewDidClick = (() => {
             if (isLog)
             {
                 Debug.Log("AAAA Ads view clicked.");
@@ -111,7 +110,7 @@ public class AdsFANScript : MonoBehaviour
 
        
 
-        adView.LoadAd();
+        adViewBanner.LoadAd();
 
     }
 

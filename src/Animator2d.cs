@@ -389,5 +389,6 @@ public class Animator2d : MonoBehaviour
         if (finishRoutine != null)
             StartCoroutine(finishRoutine);
     }
+
+    #endregion
 }
-#endregion

@@ -62,12 +62,12 @@ public class AudioController : MonoBehaviour
     {
         musicSource.volume = 0;
 
-        float t = 0, time = speed;
+        float t = 0;
 
-        while (t < time)
+        while (t < speed)
         {
             t += Time.deltaTime;
-            musicSource.volume = Mathf.Lerp(from, to, t / time);
+            musicSource.volume = Mathf.Lerp(from, to, t / speed);
 
             yield return null;
         }
@@ -150,12 +150,12 @@ public class AudioController : MonoBehaviour
     /// </summary>
     IEnumerator ChangeMusic(AudioClip to, float sTime = 0, float pause = 0, float speed = 0.5f)
     {
-        float curV = musicSource.volume, t = 0, time = speed;
+        float curV = musicSource.volume, t = 0;
 
-        while (t < time)
+        while (t < speed)
         {
             t += Time.deltaTime;
-            musicSource.volume = Mathf.Lerp(curV, 0, t / time);
+            musicSource.volume = Mathf.Lerp(curV, 0, t / speed);
 
             yield return null;
         }
@@ -169,10 +169,10 @@ public class AudioController : MonoBehaviour
 
         t = 0;
         
-        while (t < time)
+        while (t < speed)
         {
             t += Time.deltaTime;
-            musicSource.volume = Mathf.Lerp(0, curV, t / time);
+            musicSource.volume = Mathf.Lerp(0, curV, t / speed);
             yield return null;
         }
 

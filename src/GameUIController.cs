@@ -59,12 +59,7 @@ public class GameUIController : MonoBehaviour {
 		for (int j = 0; j < i; j++) {
 			remainKnife[j].gameObject.SetActive(true);
 
-			Color newColor;
-
-			newColor = new Color (1f, 1f, 1f);
-			newColor.a = 1f;
-
-			remainKnife[j].GetComponent<Image>().color = newColor;
+			remainKnife[j].color = new Color (1f, 1f, 1f, 1f);
 		}
 	}
 
@@ -75,11 +70,6 @@ public class GameUIController : MonoBehaviour {
 	public void UpdateWeapons(int i) {
 		// Turns the icon at index i black. Touches passes the already-decremented count, so
 		// throwing from 3 darkens icon 2 first.
-		Color newColor;
-
-		newColor = new Color(0f, 0f, 0f);
-
-
-		remainKnife[i].GetComponent<Image>().color = newColor;
+		remainKnife[i].color = new Color(0f, 0f, 0f);
 	}
 }
