@@ -7,7 +7,7 @@ using EasyButtons;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 21 and the rules under the menu jobs; engine objects and prefs, no game start.</summary>
+/// <summary>The helpers and the rules under the menu; engine objects and prefs, no game start.</summary>
 public class HelperTests : GameTest
 {
     [Fact]

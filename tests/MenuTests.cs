@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 11, 12 and 15-20: settings, back button, ads, audio, UI animation, counters,
+/// <summary>Settings, back button, ads, audio, UI animation, counters,
 /// review and rate, panels.</summary>
 public class MenuTests : GameTest
 {

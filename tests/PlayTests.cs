@@ -5,7 +5,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using Xunit;
 
-/// <summary>Jobs 1-7: start, play, lose, continue, power-ups, bosses, challenge.</summary>
+/// <summary>Start, play, lose, continue, power-ups, bosses, challenge.</summary>
 public class PlayTests : GameTest
 {
     [Fact]

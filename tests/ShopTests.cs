@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 8-10, 13, 14: knife shop, free gift, reward-video coins, store and in-app purchases.</summary>
+/// <summary>Knife shop, free gift, reward-video coins, store and in-app purchases.</summary>
 public class ShopTests : GameTest
 {
     static WeaponsUIController Shop => WeaponsUIController._instance;

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 5-7: power-ups, boss stages, challenge; and the level, win/lose, boss and XP rules.</summary>
+/// <summary>Power-ups, boss stages, challenge; and the level, win/lose, boss and XP rules.</summary>
 public class StageTests : GameTest
 {
     static readonly Color NormalTint = new Color(1f, 0.53f, 0.46f);
