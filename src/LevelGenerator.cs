@@ -36,7 +36,7 @@ public class LevelGenerator : MonoBehaviour
         {
             if (!buildFromString)
             {
-                this.GenerateRandomLevel();
+                GenerateRandomLevel();
             }
         }
         else if (!buildFromString && !randomLevelFromDB)
@@ -166,25 +166,25 @@ public class LevelGenerator : MonoBehaviour
         }
         else if (angleRotate == 1)
         {
-            levelString += string.Empty + 90 * UnityEngine.Random.Range(1, 4) + ",";
-            levelString += string.Empty + 90 * UnityEngine.Random.Range(1, 4) + ",";
+            levelString += 90 * UnityEngine.Random.Range(1, 4) + ",";
+            levelString += 90 * UnityEngine.Random.Range(1, 4) + ",";
         }
         else if (angleRotate == 2)
         {
             levelString += "0" + "," + "0" + ",";
         }
 
-        levelString += string.Empty + UnityEngine.Random.Range(40, 80) * ((UnityEngine.Random.Range(0, 2) != 1) ? -1 : 1) + ",";
+        levelString += UnityEngine.Random.Range(40, 80) * ((UnityEngine.Random.Range(0, 2) != 1) ? -1 : 1) + ",";
 
         int obstacleCount = UnityEngine.Random.Range(0, 6);
         int markLevel = UnityEngine.Random.Range(0, 4);
 
         int coinCount = obstacleCount * UnityEngine.Random.Range(0, 3);
-        levelString += string.Empty + obstacleCount + ",";
-        levelString += string.Empty + markLevel + ",";
-        levelString += string.Empty + coinCount + ",";
+        levelString += obstacleCount + ",";
+        levelString += markLevel + ",";
+        levelString += coinCount + ",";
 
-        levelString += string.Empty + UnityEngine.Random.Range(10, 21);
+        levelString += UnityEngine.Random.Range(10, 21);
 
 
     }
